@@ -21,7 +21,7 @@ public class LampScroller : MonoBehaviour
              "sliding off. Remaining upcoming lamps are pushed off-screen immediately.")]
     [SerializeField] private int transitionKeepLamps = 4;
 
-    private float _currentSpeed;
+    protected float _currentSpeed;
 
     private void Update()
     {

@@ -1,0 +1,17 @@
+using System;
+using UnityEngine.SceneManagement;
+
+// The start: does Unity's part. Loads the main menu, then runs one typed command a line.
+internal static class Program
+{
+    private static void Main()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("MainMenu");
+        UnityEngine.Engine.RunFrame(1f / 60f);
+        Console.WriteLine("Main menu loaded. Commands: wait S, press ACTION, hold ACTION X [Y], mouse X Y, click, key escape, call OBJECT.METHOD, show NAME");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            Commands.Run(line);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class BiomeData
+{
+    public string biomeName;
+    public Color fogColor;
+    public AudioClip biomeMusic;
+    [Tooltip("The route ends at the first stop of a safehouse biome.")]
+    public bool isSafehouse;
+    public List<BusStopData> stops = new List<BusStopData>();
+}

@@ -1,0 +1,6 @@
+public enum IDStamp
+{
+    None,
+    Approved,
+    Denied
+}
