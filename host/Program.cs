@@ -9,7 +9,7 @@ internal static class Program
         Scenes.Register();
         SceneManager.LoadScene("MainMenu");
         UnityEngine.Engine.RunFrame(1f / 60f);
-        Console.WriteLine("Main menu loaded. Commands: wait S, press ACTION, hold ACTION X [Y], mouse X Y, click, key escape, call OBJECT.METHOD, show NAME");
+        Console.WriteLine("Main menu loaded; commands as in README.md.");
         string line;
         while ((line = Console.ReadLine()) != null)
             Commands.Run(line);

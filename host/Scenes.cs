@@ -5,11 +5,11 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 
-// The two scenes, built in code as Unity would load them: objects, components, and the private
-// [SerializeField] fields set as the serializer would. No art: clips are silent placeholders.
+// The two scenes, built in code as Unity would load them, with the private [SerializeField]
+// fields set as its serializer would. No art: clips are silent placeholders.
 internal static class Scenes
 {
-    // The game scene's Player actions, which the commands drive.
+    // The game scene's actions, which the commands drive.
     internal static InputActionAsset inputActions;
 
     public static void Register()
@@ -23,11 +23,8 @@ internal static class Scenes
         Add<LowPassAudioLerp>(AddAudioManager());
         Add<SceneTransition>(Make("SceneTransition"));
         GameObject menu = Make("MainMenu");
-        Add<MainMenuManager>(menu,
-            ("settingsPanel", Make("SettingsPanel", menu)),
-            ("creditsPanel", Make("CreditsPanel", menu)),
-            ("menuMusic", Clip("MenuTheme")),
-            ("postGameMusic", Clip("PostGameTheme")));
+        Add<MainMenuManager>(menu, ("settingsPanel", Make("SettingsPanel", menu)), ("creditsPanel", Make("CreditsPanel", menu)),
+            ("menuMusic", Clip("MenuTheme")), ("postGameMusic", Clip("PostGameTheme")));
     }
 
     private static void BuildGame()
@@ -35,20 +32,19 @@ internal static class Scenes
         Add<SceneTransition>(Make("SceneTransition"));
         AddAudioManager();
 
+        // Three biomes: the second's name holds "horror", the last is the safehouse.
         var route = ScriptableObject.CreateInstance<RouteData>();
         route.biomes.Add(Biome("Outskirts", new Color(0.35f, 0.4f, 0.5f),
-            Stop(Rider("Mara", true, "Evening. Long shift at the mill."), Rider("Tobias", false, "I am a man. With a job. Like you.")),
-            Stop(Rider("Ilse", true, "Just to the end of the line, please."), Rider("The Lodger", false, "My papers are... damp."))));
+            Stop(Rider("Mara", true, "Long shift."), Rider("Tobias", false, "I am a man.")),
+            Stop(Rider("Ilse", true, "To the end."), Rider("The Lodger", false, "Papers? Damp."))));
         route.biomes.Add(Biome("Horror Woods", new Color(0.3f, 0.05f, 0.05f),
-            Stop(Rider("Greta", true, "Drive fast. Something is in the trees."), Rider("Hollow Man", false, "Hello. I have a face."))));
-        BiomeData safehouse = Biome("Safehouse", new Color(0.9f, 0.8f, 0.6f), new BusStopData { ambienceClip = Clip("SafehouseAmbience") });
-        safehouse.isSafehouse = true;
-        route.biomes.Add(safehouse);
+            Stop(Rider("Greta", true, "Drive fast."), Rider("Hollow Man", false, "I have a face."))));
+        route.biomes.Add(Biome("Safehouse", new Color(0.9f, 0.8f, 0.6f), Stop()));
+        route.biomes[2].isSafehouse = true;
 
-        var roots = new GameObject[route.biomes.Count];
-        var lamps = new BiomeLamps[roots.Length];
-        var tiles = new BiomeLamps[roots.Length];
-        for (int b = 0; b < roots.Length; b++)
+        var roots = new GameObject[3];
+        BiomeLamps[] lamps = new BiomeLamps[3], tiles = new BiomeLamps[3];
+        for (int b = 0; b < 3; b++)
         {
             roots[b] = Make("Biome" + b);
             lamps[b] = Row(roots[b], "Lamp" + b, 12, 4f);
@@ -56,55 +52,44 @@ internal static class Scenes
             Add<BusStopScroller>(Make("BusStop" + b, roots[b], new Vector3(20f, 0f, 4f)));
             roots[b].SetActive(b == 0);
         }
-        var lampScroller = Add<LampScroller>(Make("LampScroller"), ("biomes", lamps));
-        var environmentScroller = Add<EnvironmentScroller>(Make("EnvironmentScroller"), ("biomes", tiles));
 
         var seats = new Transform[6];
-        for (int i = 0; i < seats.Length; i++)
-            seats[i] = Make("Seat" + i, null, new Vector3(-2f - 2f * (i / 2), 1.5f, i % 2 == 0 ? 1.2f : -1.2f)).transform;
-        var passengerManager = Add<PassengerManager>(Make("PassengerManager"), ("seats", seats));
+        for (int i = 0; i < 6; i++)
+            seats[i] = Make("Seat" + i, null, new Vector3(-2f - 2f * (i / 2), 2.3f, i % 2 == 0 ? 1.2f : -1.2f)).transform;
 
         GameObject worldCamera = Make("WorldCamera", null, new Vector3(0f, 3f, -10f));
-        Add<Camera>(worldCamera).backgroundColor = new Color(0f, 0f, 0f, 1f);
         Add<CameraShake>(worldCamera);
-        var overlayCamera = Add<Camera>(Make("OverlayCamera"));
-        overlayCamera.backgroundColor = new Color(0f, 0f, 0f, 0f);
+        var cameras = new[] { Add<Camera>(worldCamera, ("backgroundColor", Color.black)), Add<Camera>(Make("OverlayCamera")) };
 
-        GameObject busAudio = Make("BusAudio");
-        Add<BusAudioManager>(busAudio, ("drivingLoop", Clip("EngineDriving")), ("haltingClip", Clip("EngineHalt")), ("idleLoop", Clip("EngineIdle")));
+        Add<BusAudioManager>(Make("BusAudio"), ("drivingLoop", Clip("EngineDriving")), ("haltingClip", Clip("EngineHalt")), ("idleLoop", Clip("EngineIdle")));
 
-        GameObject playerObject = Make("Player", null, new Vector3(0f, 1f, 0f));
-        playerObject.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+        GameObject body = Make("Player", null, new Vector3(0f, 1f, 0f));
+        body.transform.eulerAngles = new Vector3(0f, 90f, 0f);
         inputActions = ScriptableObject.CreateInstance<InputActionAsset>();
         inputActions.maps.Add(new InputActionMap("Player", "Move", "Look", "Jump", "Crouch", "Sprint", "Interact", "Notebook"));
-        var player = Add<PlayerController>(playerObject,
-            ("playerCamera", Add<Camera>(Make("PlayerCamera", playerObject))),
-            ("tooltipText", Add<TextMeshProUGUI>(Make("Tooltip"))),
-            ("inputActions", inputActions));
+        var player = Add<PlayerController>(body, ("playerCamera", Add<Camera>(Make("PlayerCamera", body))),
+            ("tooltipText", Add<TextMeshProUGUI>(Make("Tooltip"))), ("inputActions", inputActions));
 
-        Transform seatCameraPoint = Make("DriverSeatCameraPoint", null, new Vector3(4f, 1.3f, 0f)).transform;
-        GameObject driverSeat = Make("DriverSeat", null, new Vector3(4f, 1f, 0f));
+        Transform seatCameraPoint = Make("DriverSeatCameraPoint", null, new Vector3(4f, 2.2f, 0f)).transform;
+        GameObject driverSeat = Make("DriverSeat", null, new Vector3(4f, 1.5f, 0f));
         Add<DriverSeat>(driverSeat, ("player", player), ("seatCameraPoint", seatCameraPoint));
-        driverSeat.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-        var intro = Add<IntroController>(Make("Intro"), ("player", player), ("driverSeatCameraPoint", seatCameraPoint));
-        var door = Add<BusDoorController>(Make("BusDoor", null, new Vector3(3f, 1f, -1.3f)));
+        driverSeat.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 1f);
 
-        GameObject dialogue = Make("Dialogue");
-        GameObject dialoguePanel = Make("DialoguePanel", dialogue);
+        GameObject dialogue = Make("Dialogue"), dialoguePanel = Panel("DialoguePanel");
         Add<DialogueManager>(dialogue, ("dialoguePanel", dialoguePanel),
             ("nameText", Add<TextMeshProUGUI>(Make("DialogueName", dialoguePanel))),
             ("lineText", Add<TextMeshProUGUI>(Make("DialogueLine", dialoguePanel))));
         Add<NotebookPanelUI>(Make("Notebook"), ("notebookPanel", Panel("NotebookPanel")));
         Add<PauseMenuManager>(Make("PauseMenu"), ("pausePanel", Panel("PausePanel")));
         Add<Results>(Make("Results"), ("winPanel", Panel("WinPanel")), ("lossPanel", Panel("LossPanel")));
-        dialoguePanel.SetActive(false);
 
-        Add<GameFlowManager>(Make("GameFlow"),
-            ("route", route), ("passengerManager", passengerManager),
-            ("environmentScroller", environmentScroller), ("lampScroller", lampScroller),
-            ("introController", intro), ("doorController", door),
-            ("backgroundCameras", new[] { worldCamera.GetComponent<Camera>(), overlayCamera }),
-            ("biomeRoots", roots));
+        Add<GameFlowManager>(Make("GameFlow"), ("route", route),
+            ("passengerManager", Add<PassengerManager>(Make("PassengerManager"), ("seats", seats))),
+            ("environmentScroller", Add<EnvironmentScroller>(Make("EnvironmentScroller"), ("biomes", tiles))),
+            ("lampScroller", Add<LampScroller>(Make("LampScroller"), ("biomes", lamps))),
+            ("introController", Add<IntroController>(Make("Intro"), ("player", player), ("driverSeatCameraPoint", seatCameraPoint))),
+            ("doorController", Add<BusDoorController>(Make("BusDoor", null, new Vector3(3f, 1f, -1.3f)))),
+            ("backgroundCameras", cameras), ("biomeRoots", roots));
     }
 
     private static GameObject AddAudioManager()
@@ -114,26 +99,21 @@ internal static class Scenes
         return audio;
     }
 
-    private static BiomeData Biome(string name, Color fog, params BusStopData[] stops) => new BiomeData
-    {
-        biomeName = name, fogColor = fog, biomeMusic = Clip(name + " Music"), stops = new List<BusStopData>(stops)
-    };
+    private static BiomeData Biome(string name, Color fog, params BusStopData[] stops) =>
+        new() { biomeName = name, fogColor = fog, biomeMusic = Clip(name + " Music"), stops = new List<BusStopData>(stops) };
 
-    private static BusStopData Stop(params PassengerData[] riders) => new BusStopData
-    {
-        ambienceClip = Clip("StopAmbience"), passengers = new List<PassengerData>(riders)
-    };
+    private static BusStopData Stop(params PassengerData[] riders) =>
+        new() { ambienceClip = Clip("StopAmbience"), passengers = new List<PassengerData>(riders) };
 
     private static PassengerData Rider(string name, bool human, string line) =>
-        new PassengerData { passengerName = name, isHuman = human, idCheckLine = line };
+        new() { passengerName = name, isHuman = human, idCheckLine = line };
 
-    // Evenly spaced along the road between the default thresholds (-270, 270].
+    // Evenly spaced along the road up to the front threshold.
     private static BiomeLamps Row(GameObject root, string prefix, int count, float z)
     {
         var row = new BiomeLamps { lamps = new Transform[count] };
-        float spacing = (row.frontThreshold - row.rearThreshold) / count;
         for (int i = 0; i < count; i++)
-            row.lamps[i] = Make(prefix + "_" + i, root, new Vector3(row.rearThreshold + spacing * (i + 1), 0f, z)).transform;
+            row.lamps[i] = Make(prefix + "_" + i, root, new Vector3(row.rearThreshold + 540f / count * (i + 1), 0f, z)).transform;
         return row;
     }
 
@@ -144,7 +124,7 @@ internal static class Scenes
         return panel;
     }
 
-    private static AudioClip Clip(string name) => AudioClip.Create(name, 44100 * 60, 2, 44100, false);
+    private static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
     private static GameObject Make(string name, GameObject parent = null, Vector3 position = default)
     {

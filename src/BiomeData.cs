@@ -7,7 +7,6 @@ public class BiomeData
     public string biomeName;
     public Color fogColor;
     public AudioClip biomeMusic;
-    [Tooltip("The route ends at the first stop of a safehouse biome.")]
     public bool isSafehouse;
     public List<BusStopData> stops = new List<BusStopData>();
 }

@@ -17,12 +17,6 @@ public class PassengerManager : MonoBehaviour
         foreach (PassengerData data in stop.passengers)
         {
             Transform seat = Array.Find(seats, s => !riders.Exists(r => r.transform.parent == s));
-            if (seat == null)
-            {
-                Debug.LogWarning($"No free seat for {data.passengerName}.");
-                continue;
-            }
-
             var rider = new GameObject(data.passengerName);
             rider.transform.position = seat.position;
             rider.transform.SetParent(seat);

@@ -1,70 +1,63 @@
-// Stand-in for DOTween: linear tweens of a float or a transform's position, advanced every frame in
+// Stand-in for DOTween: linear tweens of a float or a transform's position, advanced each frame in
 // scaled time by a kept updater object, as DOTween's own component does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace DG.Tweening
+namespace DG.Tweening;
+
+public sealed class Tween
 {
-    public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
+    internal Action<float> apply;
+    internal float duration, elapsed;
+    internal bool active = true;
 
-    public sealed class Tween
+    public IEnumerator WaitForCompletion() => new WaitUntil(() => !active);
+}
+
+public static class DOTween
+{
+    private static readonly List<Tween> tweens = new();
+    private static DOTweenComponent updater;
+
+    public static Tween To(Func<float> getter, Action<float> setter, float endValue, float duration)
     {
-        internal Action<float> apply;
-        internal float duration, elapsed;
-        internal bool active = true;
-
-        public IEnumerator WaitForCompletion() => new WaitUntil(() => !active);
+        float start = getter();
+        return Add(t => setter(start + (endValue - start) * t), duration);
     }
 
-    public static class DOTween
+    internal static Tween Add(Action<float> apply, float duration)
     {
-        private static readonly List<Tween> tweens = new List<Tween>();
-        private static DOTweenComponent updater;
-
-        public static Tween To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-        {
-            float start = getter();
-            return Add(t => setter(start + (endValue - start) * t), duration);
-        }
-
-        internal static Tween Add(Action<float> apply, float duration)
-        {
-            if (!updater)
-            {
-                updater = new GameObject("[DOTween]").AddComponent<DOTweenComponent>();
-                UnityEngine.Object.DontDestroyOnLoad(updater);
-            }
-            var tween = new Tween { apply = apply, duration = duration };
-            tweens.Add(tween);
-            return tween;
-        }
-
-        internal static void Advance()
-        {
-            foreach (Tween tween in tweens.ToArray())
-            {
-                tween.elapsed += Time.deltaTime;
-                float t = tween.duration > 0f ? Mathf.Clamp01(tween.elapsed / tween.duration) : 1f;
-                tween.apply(t);
-                if (t >= 1f) { tween.active = false; tweens.Remove(tween); }
-            }
-        }
+        if (!updater) UnityEngine.Object.DontDestroyOnLoad(updater = new GameObject("[DOTween]").AddComponent<DOTweenComponent>());
+        var tween = new Tween { apply = apply, duration = duration };
+        tweens.Add(tween);
+        return tween;
     }
 
-    internal sealed class DOTweenComponent : MonoBehaviour
+    internal static void Advance()
     {
-        private void Update() => DOTween.Advance();
-    }
-
-    public static class ShortcutExtensions
-    {
-        public static Tween DOMove(this Transform target, Vector3 endValue, float duration)
+        foreach (Tween tween in tweens.ToArray())
         {
-            Vector3 start = target.position;
-            return DOTween.Add(t => { if (target) target.position = start + (endValue - start) * t; }, duration);
+            tween.elapsed += Time.deltaTime;
+            float t = Mathf.Clamp01(tween.elapsed / tween.duration);
+            tween.apply(t);
+            if (t >= 1f) tweens.Remove(tween);
+            tween.active = t < 1f;
         }
+    }
+}
+
+internal sealed class DOTweenComponent : MonoBehaviour
+{
+    private void Update() => DOTween.Advance();
+}
+
+public static class ShortcutExtensions
+{
+    public static Tween DOMove(this Transform target, Vector3 endValue, float duration)
+    {
+        Vector3 start = target.position;
+        return DOTween.Add(t => { if (target) target.position = start + (endValue - start) * t; }, duration);
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for TextMeshPro's UI text: it keeps the text it is given; nothing is drawn.
-namespace TMPro
+namespace TMPro;
+
+public class TextMeshProUGUI : UnityEngine.Behaviour
 {
-    public class TextMeshProUGUI : UnityEngine.Behaviour
-    {
-        public string text = "";
-    }
+    public string text = "";
 }

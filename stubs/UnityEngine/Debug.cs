@@ -1,41 +1,23 @@
-// Stand-in for UnityEngine.Debug and the attributes that the scripts use; Debug writes to the console.
+// Stand-in for UnityEngine.Debug, which writes to the console, and the attributes the scripts use.
 using System;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public static class Debug
 {
-    public static class Debug
-    {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.WriteLine("Error: " + message);
-    }
+    public static void Log(object message) => Console.WriteLine(message);
+    public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
+    public static void LogError(object message) => Console.WriteLine("Error: " + message);
+}
 
-    public sealed class SerializeField : Attribute { }
+public sealed class SerializeField : Attribute { }
+public sealed class HeaderAttribute(string header) : Attribute { }
+public sealed class TooltipAttribute(string tooltip) : Attribute { }
+public sealed class RangeAttribute(float min, float max) : Attribute { }
+public sealed class ContextMenu(string itemName) : Attribute { }
 
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max) { }
-    }
-
-    public sealed class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public readonly Type type;
-        public RequireComponent(Type type) { this.type = type; }
-    }
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public sealed class RequireComponent(Type type) : Attribute
+{
+    public readonly Type type = type;
 }
