@@ -38,7 +38,7 @@ internal class MainMenuManager : MonoBehaviour
         if (AudioManager.Instance.IsMusicPlaying) yield break;
 
         bool usePostGame = ReturnedFromGame && postGameMusic != null;
-        ReturnedFromGame = false; // consume the flag — next vist gets menu music
+        ReturnedFromGame = false; // consume the flag — next visit gets menu music
 
         AudioClip clip = usePostGame ? postGameMusic : menuMusic;
         if (clip == null) yield break;
